@@ -155,7 +155,7 @@ namespace torneTec.HostCoreServer.HWSystem
             topology.InitializeStructure();
         }
 
-        public IHardwareObject GetHWObject(IPinPosition pos)
+        public IHardwareObject GetHWObject(Plugin.IPinPosition pos)
         {
             return null;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using torneTec.HostCoreServer.Plugins;
 using torneTec.HostCoreServer.SystemConfiguration;
+using torneTec.HostCoreServer.HWSystem.PSSC;
 
 namespace torneTec.HostCoreServer.HWSystem
 {

@@ -11,6 +11,7 @@ using torneTec.HostCoreServer.DeviceListProvider;
 
 namespace torneTec.HostCoreServer.HWSystem.Compare
 {
+	using torneTec.HostCoreServer.HWSystem.Frame;
 	/// <summary>
 	/// Checks whether a topology fits an application type.
 	/// </summary>

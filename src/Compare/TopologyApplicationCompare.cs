@@ -15,6 +15,7 @@ using torneTec.HostCoreServer.SystemConfiguration;
 
 namespace torneTec.HostCoreServer.HWSystem.Compare
 {
+  using torneTec.HostCoreServer.HWSystem.Frame;
   /// <summary>
   /// Compares <see cref="ITopology"/> to the <see cref="ITreeItem"/>.
   /// </summary>

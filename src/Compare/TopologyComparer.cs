@@ -8,6 +8,7 @@ using System.Collections.Generic;
 
 namespace torneTec.HostCoreServer.HWSystem.Compare
 {
+  using torneTec.HostCoreServer.HWSystem.Frame;
   /// <summary>
   /// Topologies are set through the Parameter-attributed setters before Compare is called; unset
   /// values count as null.

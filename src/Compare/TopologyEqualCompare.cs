@@ -11,6 +11,7 @@ using System.Collections.Generic;
 
 namespace torneTec.HostCoreServer.HWSystem.Compare
 {
+  using torneTec.HostCoreServer.HWSystem.Frame;
   /// <summary>
   /// Compares two topologies for equality.
   /// </summary>

@@ -4,6 +4,7 @@ using torneTec.HostCoreServer.HWSystem.RapidProPlugin;
 
 namespace torneTec.HostCoreServer.HWSystem.PSSC
 {
+  using torneTec.HostCoreServer.HWSystem.Frame;
   /// <summary>
   /// Registered under the "PSSC" context so position comparison for this system goes through this
   /// class.

@@ -266,7 +266,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
         /// Adds the Invalid flag to the given state when the plug-in for this position is not
         /// installed, keeping the other flags as they were.
         /// </summary>
-        private BlockState UpdatePluginInstalledState(BlockState result, ModulePosition position)
+        private BlockState UpdatePluginInstalledState(BlockState result, Frame.ModulePosition position)
         {
             bool installed = PsscDisplayVisitor.IsPluginInstalled(position, GenericFlags);
             if (!installed)

@@ -16,7 +16,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
         {
         }
 
-        public ITopology HWTopology
+        public Frame.ITopology HWTopology
         {
             // Returns null when the system, its internal topology or its hardware topology is
             // missing, instead of throwing.
