@@ -36,10 +36,12 @@ namespace torneTec.HostCoreServer.Tests
         }
 
         [Fact]
-        public void AModuleWithoutItsBoardHasNoParent()
+        public void AModuleWithoutItsBoardGetsADummyBoardOfItsKind()
         {
-            Assert.Null(comparer.GetParent(new[] { scBoard, powerBoard }, multiUnitSc));
             Assert.Null(comparer.GetParent(new[] { control }, ps));
+            Assert.Equal(new ModulePosition(1, 1, 3, 0, 0, 1651, "Board"), comparer.GetParentOrDummy(new[] { control }, ps));
+            Assert.Equal(new ModulePosition(1, 1, 1, 0, 0, 1621, "Board"), comparer.GetParentOrDummy(new[] { control }, singleUnitSc));
+            Assert.Equal(control, comparer.GetParentOrDummy(new[] { control }, multiUnitSc));
         }
     }
 }

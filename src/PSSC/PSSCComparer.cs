@@ -194,7 +194,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC
       ModulePosition ret = base.GetParentOrDummy(realModules, child);
       if (ret != null && ret.ModuleType == "Board" && ret.DSNumber == 0)
       {
-        ret = Copy(ret, GetDsNumber(ret));
+        ret = Copy(ret, GetDsNumber(child));
       }
 
       return ret;

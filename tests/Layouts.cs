@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using torneTec.HostCoreServer.Host;
+using torneTec.HostCoreServer.HWSystem;
+using torneTec.HostCoreServer.Installed;
+using torneTec.HostCoreServer.SystemConfiguration;
+
+namespace torneTec.HostCoreServer.Tests
+{
+    /// <summary>The host's part for the tests: the loaded plug-ins and the layouts.</summary>
+    internal static class Layouts
+    {
+        static Layouts() => AssemblyLoader.Load(typeof(HWSysSpec).Assembly, typeof(MigrateComponent).Assembly);
+
+        /// <summary>The example's layout1.txt or layout2.txt.</summary>
+        public static string Sample(int number) => Path.Combine(AppContext.BaseDirectory, "layouts", $"layout{number}.txt");
+
+        /// <summary>The first sample layout with each line that contains a key replaced by its value, or dropped for null.</summary>
+        public static string Variant(params (string Key, string Line)[] changes)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, File.ReadAllLines(Sample(1))
+                .Select(line => changes.Where(c => line.Contains(c.Key)).Select(c => c.Line).DefaultIfEmpty(line).First())
+                .Where(line => line != null));
+            return file;
+        }
+
+        public static Topology Migrate(string file) => (Topology)AssemblyLoader.CreateObject<IMigrate>(null).ImportTopology(file);
+
+        public static HWSysSpec System(string file, string application = "PSSC") =>
+            new HWSysSpec(new HostSystemConfiguration(application)) { TreeRoot = Migrate(file) };
+
+        public static IEnumerable<ITreeItem> Items(ITreeItem item) => new[] { item }.Concat(item.SubTreeItems.Cast<ITreeItem>().SelectMany(Items));
+
+        public static ITreeItem Item(ITreeItem root, string name) => Items(root).Single(i => i.Name == name);
+    }
+}
