@@ -14,6 +14,9 @@ namespace torneTec.HostCoreServer.Tests
     {
         static Layouts() => AssemblyLoader.Load(typeof(HWSysSpec).Assembly, typeof(MigrateComponent).Assembly);
 
+        /// <summary>Loads the plug-in and the installed plug-ins (the static constructor does).</summary>
+        public static void LoadPlugins() { }
+
         /// <summary>The example's layout1.txt or layout2.txt.</summary>
         public static string Sample(int number) => Path.Combine(AppContext.BaseDirectory, "layouts", $"layout{number}.txt");
 
