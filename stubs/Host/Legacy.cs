@@ -96,7 +96,11 @@ namespace torneTec.HostCoreServer.HWSystem
 
     public enum ProcessorState { none, Running, Stopped }
 
-    public interface IBoard { }
+    public interface IBoard
+    {
+        string BoardType { get; }
+    }
+
     public interface ICNChannel { }
     public interface ICNComponent { }
     public interface ICNSignal { }
