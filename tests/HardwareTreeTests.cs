@@ -88,11 +88,11 @@ namespace torneTec.HostCoreServer.Tests
         [Fact]
         public void ElementsOfAnUnknownTypeAreLeftOut()
         {
-            string file = Layouts.Variant(("\"PS 1\"", "{\"Kind\":\"HWModule\",\"Name\":\"Odd\",\"Position\":[1,1,3,1,1,2302,\"XYZ\"],\"Inventory\":{\"ChnlCnt\":1}}"));
+            string file = Layouts.Variant(("\"PS 1\"", "\"PS\"]", "\"XYZ\"]"));
 
             var topology = (PSSCTopology)Layouts.System(file).Topology;
 
-            Assert.DoesNotContain(topology.GetElements(null), e => e.Name == "Odd");
+            Assert.DoesNotContain(topology.GetElements(null), e => e.Name == "PS 1");
             Assert.Equal(8, topology.GetElements(null).Count);
         }
 

@@ -20,12 +20,12 @@ namespace torneTec.HostCoreServer.Tests
         /// <summary>The example's layout1.txt or layout2.txt.</summary>
         public static string Sample(int number) => Path.Combine(AppContext.BaseDirectory, "layouts", $"layout{number}.txt");
 
-        /// <summary>The first sample layout with each line that contains a key replaced by its value, or dropped for null.</summary>
-        public static string Variant(params (string Key, string Line)[] changes)
+        /// <summary>The first sample layout, where each line that holds a key has From replaced by To, or is dropped for a null From.</summary>
+        public static string Variant(params (string Key, string From, string To)[] edits)
         {
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, File.ReadAllLines(Sample(1))
-                .Select(line => changes.Where(c => line.Contains(c.Key)).Select(c => c.Line).DefaultIfEmpty(line).First())
+                .Select(line => edits.Where(e => line.Contains(e.Key)).Aggregate(line, (l, e) => e.From == null || l == null ? null : l.Replace(e.From, e.To)))
                 .Where(line => line != null));
             return file;
         }
