@@ -99,6 +99,7 @@ internal static class Program
         sc1.ReadMountingParameters();
 
         Console.WriteLine("== Configuration tree");
+        hwSystem.CreateDefaultConfiguration();
         PrintTree(hwSystem.TreeRoot, "");
         var channels = hwSystem.AllChannels.ToList();
         Console.WriteLine($"{channels.Count} channels");
