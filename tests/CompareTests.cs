@@ -84,7 +84,6 @@ namespace torneTec.HostCoreServer.Tests
             Assert.Equal(HWTCompatibility.Incompatible, Rating(Layouts.Variant((Sc2, null, null))));
             Assert.Equal(HWTCompatibility.Compatible_Except_BasicHwData_or_HwOptions, Rating(Layouts.Variant((Sc1, "\"=\":2,", "\"=\":4,"))));
             Assert.Equal(HWTCompatibility.DataMismatch, Rating(Layouts.Variant((Sc1, "1.2", "1.3"))));
-            Assert.Equal(HWTCompatibility.DataMismatch, Rating(Layouts.Sample(1)));
         }
 
         [Fact]

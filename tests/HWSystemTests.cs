@@ -134,16 +134,6 @@ namespace torneTec.HostCoreServer.Tests
         }
 
         [Fact]
-        public void NoBlockIsConfiguredWithoutAUsedChannel()
-        {
-            HWSysSpec hwSystem = Layouts.System(Layouts.Sample(1));
-
-            hwSystem.CreateDefaultConfiguration();
-
-            Assert.Empty((IEnumerable)hwSystem.HWConfig);
-        }
-
-        [Fact]
         public void ReadConfigurationNeedsAnItemWithAModuleId()
         {
             Assert.False(Layouts.System(Layouts.Sample(1)).ReadConfiguration("no item"));

@@ -253,8 +253,6 @@ namespace torneTec.HostCoreServer.HWSystem.Messages
         public string ModuleName { get; }
         public int SubModuleNumber { get; }
         public ICollection Parameters { get; }
-
-        public override string ToString() => GetType().Name + "(" + string.Join(", ", (object[])Parameters) + ")";
     }
 
     public class ModuleMissing : BaseMessage

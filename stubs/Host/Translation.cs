@@ -61,12 +61,11 @@ namespace torneTec.HostCoreServer.Translation
 
     public static class TranslationService
     {
-        /// <summary>The loaded translator registered for the entity's type (a default one first), or null.</summary>
+        /// <summary>The loaded translator registered for the entity's type, or null.</summary>
         public static TranslatorPlugin Find(object entity)
         {
-            Type type = AssemblyLoader.Types
-                .Where(t => typeof(TranslatorPlugin).IsAssignableFrom(t) && t.GetCustomAttribute<TranslatorPluginAttribute>()?.EntityType.IsInstanceOfType(entity) == true)
-                .OrderBy(t => t.GetCustomAttribute<TranslatorPluginAttribute>().DefaultPlugin ? 0 : 1).FirstOrDefault();
+            Type type = AssemblyLoader.Types.FirstOrDefault(t =>
+                typeof(TranslatorPlugin).IsAssignableFrom(t) && t.GetCustomAttribute<TranslatorPluginAttribute>()?.EntityType.IsInstanceOfType(entity) == true);
             return type == null ? null : (TranslatorPlugin)Activator.CreateInstance(type);
         }
 
