@@ -90,10 +90,12 @@ namespace torneTec.HostCoreServer.Tests
         {
             string file = Layouts.Variant(("\"PS 1\"", "\"PS\"]", "\"XYZ\"]"));
 
-            var topology = (PSSCTopology)Layouts.System(file).Topology;
+            var hwSystem = Layouts.System(file);
+            var topology = (PSSCTopology)hwSystem.Topology;
 
             Assert.DoesNotContain(topology.GetElements(null), e => e.Name == "PS 1");
             Assert.Equal(8, topology.GetElements(null).Count);
+            Assert.Contains(hwSystem.AllChannels, c => ((IBlock)((ISubBlock)c).ParentBlock).TreeItem.Name == "PS 1");
         }
 
         [Fact]

@@ -302,7 +302,8 @@ namespace torneTec.HostCoreServer.HWSystem.Configuration
         }
     }
 
-    public class ModuleChannelWrapper : IChannel, IChannelConfiguration
+    /// <summary>A channel of a module block; the host's channels are sub-blocks of their block.</summary>
+    public class ModuleChannelWrapper : IChannel, IChannelConfiguration, ISubBlock
     {
         private readonly BlockWrapper block;
         private bool used;
@@ -324,6 +325,8 @@ namespace torneTec.HostCoreServer.HWSystem.Configuration
         public bool IsConfigurable => true;
         public bool IsDeletable => false;
         public string Name => "Channel " + Channel.ChannelNo;
+        public ISubBlock ParentBlock => block;
+        public ICollection SubBlocks => Array.Empty<ISubBlock>();
 
         /// <summary>A change is reported as a change of the block.</summary>
         public bool IsUsed
