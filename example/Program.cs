@@ -87,16 +87,22 @@ internal static class Program
                 Console.WriteLine($"{((ITreeItem)block).Name} {signal.SignalPosition}: routed to {routed?.Name ?? "-"}, rear connector pin {signal.RearConnectorPin?.Name ?? "-"}");
             }
         }
-        var sc1 = pssc.GetElements("SC").Cast<PSSCHWModule>().First();
-        sc1.MakeWriteable();
-        sc1.WriteMountingParameters();
-        var mounting = device.MountingParameters.Values.First();
-        Console.WriteLine($"mounting parameters written to the device: {string.Join(", ", mounting.Select(m => m.Key + "=" + m.Value))}");
-        mounting["Gain"] = 8;
-        sc1.ReadMountingParameters();
-        Console.WriteLine($"read back after the device changed Gain: {((IConsistentValue)((IConsistentNode)sc1.Properties["Mounting Parameters"])["Gain"]).Value}");
-        mounting["Gain"] = 2;
-        sc1.ReadMountingParameters();
+        var mounted = pssc.GetElements(null).OfType<PSSCHWModule>()
+            .FirstOrDefault(m => m.Properties.TryGetNode("Mounting Parameters", out IConsistentNode node) && node.Any());
+        if (mounted != null)
+        {
+            mounted.MakeWriteable();
+            mounted.WriteMountingParameters();
+            var mounting = device.MountingParameters.Values.First();
+            Console.WriteLine($"mounting parameters of {((ITreeItem)mounted).Name} written to the device: {string.Join(", ", mounting.Select(m => m.Key + "=" + m.Value))}");
+            string name = ((IConsistentNode)mounted.Properties["Mounting Parameters"]).First().Name;
+            object original = mounting[name];
+            mounting[name] = original is string text ? text + " (changed)" : Convert.ToDouble(original) * 4;
+            mounted.ReadMountingParameters();
+            Console.WriteLine($"read back after the device changed {name}: {((IConsistentValue)((IConsistentNode)mounted.Properties["Mounting Parameters"])[name]).Value}");
+            mounting[name] = original;
+            mounted.ReadMountingParameters();
+        }
 
         Console.WriteLine("== Configuration tree");
         hwSystem.CreateDefaultConfiguration();
