@@ -36,7 +36,7 @@ namespace torneTec.HostCoreServer.HWSystem
             {
                 // Only signals whose pin type names a PortType member are kept, so the Enum.Parse
                 // calls that follow cannot fail.
-                if (Enum.IsDefined(typeof (PortType), s.Pin.Type))
+                if (s.Pin.Type != null && Enum.IsDefined(typeof (PortType), s.Pin.Type))
                 {
                     SignalPosition pos = ConvertPosition(s.Pin);
                     // Dictionary.Add throws if two signals map to the same position, for example

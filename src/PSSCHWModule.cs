@@ -83,7 +83,10 @@ namespace torneTec.HostCoreServer.HWSystem
 
 		public void WriteMountingParameters()
 		{
-			((IMountingHWAccess)this.module).WriteMountingParameters();
+			if (!this.mountingReadOnly)
+			{
+				((IMountingHWAccess)this.module).WriteMountingParameters();
+			}
 		}
 
 		#endregion

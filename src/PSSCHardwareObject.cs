@@ -74,7 +74,7 @@ namespace torneTec.HostCoreServer.HWSystem
 
         public ITopology HWTopology
         {
-            get { return legacyTopology; }
+            get { return LegacyTopology; }
         }
 
         public ModulePosition ModulePosition

@@ -147,7 +147,7 @@ namespace torneTec.HostCoreServer.HWSystem
 
         public bool Compare(ITreeItem TreeItem)
         {
-            return this.topology.Equals(TreeItem);
+            return this.topology.Equals((TreeItem as Frame.ITopologyGetter)?.HWTopology);
         }
 
         public void InitializeStructure()

@@ -54,6 +54,7 @@ namespace torneTec.HostCoreServer.Tests
             Assert.False(match.Match(other, Pssc));
             Assert.False(match.Match(other, Bdh));
             Assert.True(match.Match(noTopology, Pssc));
+            Assert.True(match.Match(new DeviceHandle(new DeviceListItem(null)), Pssc));
             Assert.True(match.Match(Hardware(Layouts.Sample(1)), 7));
         }
 
@@ -79,11 +80,13 @@ namespace torneTec.HostCoreServer.Tests
         public void TheRatingIsTheWorstDifference()
         {
             HWSysSpec hwSystem = Layouts.System(Layouts.Sample(1));
-            HWTCompatibility Rating(string file) => new TopologyApplicationCompare().CheckCompatibility2(hwSystem, new DeviceListItem(Hardware(file)), null);
+            var compare = new TopologyApplicationCompare();
+            HWTCompatibility Rating(string file) => compare.CheckCompatibility2(hwSystem, new DeviceListItem(Hardware(file)), null);
 
             Assert.Equal(HWTCompatibility.Incompatible, Rating(Layouts.Variant((Sc2, null, null))));
             Assert.Equal(HWTCompatibility.Compatible_Except_BasicHwData_or_HwOptions, Rating(Layouts.Variant((Sc1, "\"=\":2,", "\"=\":4,"))));
             Assert.Equal(HWTCompatibility.DataMismatch, Rating(Layouts.Variant((Sc1, "1.2", "1.3"))));
+            Assert.Equal(HWTCompatibility.Compatible, Rating(Layouts.Sample(1)));
         }
 
         [Fact]
@@ -137,6 +140,7 @@ namespace torneTec.HostCoreServer.Tests
 
             Assert.True(new TopologyEqualCompare().MatchTreeRoot(Layouts.System(ignored).TreeRoot, item));
             Assert.False(new TopologyEqualCompare().MatchTreeRoot(Layouts.System(counted).TreeRoot, item));
+            Assert.False(new TopologyEqualCompare().MatchTreeRoot(Layouts.System(Layouts.Sample(1)).TreeRoot, new DeviceListItem(Hardware(counted))));
         }
 
         [Fact]

@@ -38,6 +38,8 @@ namespace torneTec.HostCoreServer.Tests
             var topology = (PSSCTopology)hwSystem.Topology;
 
             Assert.Equal("DS1007", topology.ProcessorType);
+            Assert.Same(topology, ((PSSCHardwareObject)topology).HWTopology);
+            Assert.True(topology.Compare(hwSystem.TreeRoot));
             Assert.Equal(ProcessorState.Running, topology.ReadProcessorMode());
             var control = (PSSCBoard)topology.GetElements("Board").First();
             Assert.Equal("Control", control.BoardType);
@@ -52,6 +54,8 @@ namespace torneTec.HostCoreServer.Tests
             var node = (PSSCComputationNode)topology.GetElements("MC").Single();
             Assert.Equal(new[] { "ADC 1", "ADC 2", "DIO 1" }, node.Signals.Values.Select(s => s.Name));
 
+            sc.WriteMountingParameters();
+            Assert.Empty(device.MountingParameters);
             sc.MakeWriteable();
             sc.WriteMountingParameters();
             device.MountingParameters.Values.Single()["Gain"] = 8;
@@ -88,13 +92,14 @@ namespace torneTec.HostCoreServer.Tests
         [Fact]
         public void ElementsOfAnUnknownTypeAreLeftOut()
         {
-            string file = Layouts.Variant(("\"PS 1\"", "\"PS\"]", "\"XYZ\"]"));
+            string file = Layouts.Variant(("\"PS 1\"", "\"PS\"]", "\"XYZ\"]"), ("\"DIO 1\"", "\"DIO 1\":{", "\"No type\":{\"Pin\":5},\"DIO 1\":{"));
 
             var hwSystem = Layouts.System(file);
             var topology = (PSSCTopology)hwSystem.Topology;
 
             Assert.DoesNotContain(topology.GetElements(null), e => e.Name == "PS 1");
             Assert.Equal(8, topology.GetElements(null).Count);
+            Assert.Equal(new[] { "ADC 1", "ADC 2", "DIO 1" }, ((PSSCComputationNode)topology.GetElements("MC").Single()).Signals.Values.Select(s => s.Name));
             Assert.Contains(hwSystem.AllChannels, c => ((IBlock)((ISubBlock)c).ParentBlock).TreeItem.Name == "PS 1");
         }
 

@@ -82,12 +82,12 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
 		{
 			set
 			{
-				// A null handle makes this throw; an inventory without a topology getter leaves
-				// the hardware type unset.
+				// A null handle makes this throw; an inventory without a topology getter or without
+				// a loaded topology leaves the hardware type unset.
 				if (value.Inventory != null)
 				{
 					ITopologyGetter topologyGetter = value.Inventory as ITopologyGetter;
-					if (topologyGetter != null)
+					if (topologyGetter != null && topologyGetter.HWTopology != null)
 					{
 						HardwareItem = topologyGetter.HWTopology;
 					}

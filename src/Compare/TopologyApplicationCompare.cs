@@ -22,11 +22,10 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
   public class TopologyApplicationCompare: ITopologyApplicationCompare, ISmartHilCompare
   {
     /// <summary>
-    /// Accumulated worst result across all checks; only ever raised through SetEquality, never
-    /// lowered, and never reset between calls, so a reused instance keeps the worst value of
-    /// earlier runs.
+    /// Accumulated worst result across the checks of one call; only ever raised through
+    /// SetEquality, and reset to Compatible when a comparison starts.
     /// </summary>
-    private HWTCompatibility equals = HWTCompatibility.DataMismatch;
+    private HWTCompatibility equals = HWTCompatibility.Compatible;
 
     /// <summary>
     /// Set by every public entry point; a null manager means results are only rated and no messages
@@ -40,7 +39,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     /// <param name="treeRoot">The tree root.</param>
     /// <param name="topology">The topology.</param>
     /// <param name="manager">The manager.</param>
-    /// <returns><see cref="HWTCompatibility.DataMismatch"/> data is mismathing or the modules can not be found <see cref="HWTCompatibility.FullyCompatible"/>.</returns>
+    /// <returns><see cref="HWTCompatibility.DataMismatch"/> data is mismathing or the modules can not be found <see cref="HWTCompatibility.Compatible"/>.</returns>
     public HWTCompatibility CheckCompatibility(ITreeItem treeRoot,
       DeviceListProvider.ComAccess.IHardwareItem topology,
       IComparisonManager manager)
@@ -129,7 +128,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     /// <summary>
     /// Returns true when a missing context was opened for the block, so the caller knows to close
     /// it later; with no manager it still returns true on a mismatch even though nothing was
-    /// opened.
+    /// opened. A mismatch rates the comparison DataMismatch.
     /// </summary>
     private bool CheckBasicInformations(IBlock oldBlock, IHardwareObject hwModule)
     {
@@ -137,6 +136,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
       if (!CompareBasicInformations(oldBlock, hwModule))
       {
         returnValue = true;
+        SetEquality(HWTCompatibility.DataMismatch);
         if (manager != null)
         {
           manager.OpenMissing(oldBlock);
@@ -152,6 +152,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     /// </summary>
     private HWTCompatibility CheckCompatibility(ITopology newTopo, HWSystemSpecification parent, ISystemConfigurationComponent component)
     {
+      equals = HWTCompatibility.Compatible;
       try
       {
         try
@@ -265,7 +266,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
 
     /// <summary>
     /// Stops at the first differing node, unlike CompareBasicTopologyDataModel; General is not
-    /// checked here. A basic information mismatch reports a message but does not change the rating.
+    /// checked here.
     /// </summary>
     private static bool CompareBasicInformations(IBlock oldBlock, IHardwareObject hwModule)
     {

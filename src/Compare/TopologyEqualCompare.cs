@@ -84,22 +84,32 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
             {
               if (MustNodeBeChecked(element))
               {
-                // Throws NullReferenceException if the matching module's properties are not a data
-                // model node.
+                // A matching module whose properties are not a data model node differs.
                 IConsistentNode newNode = GetNode(item.Properties);
-                if (!newNode.Contains(element.Name))
+                if (newNode == null || !newNode.Contains(element.Name))
                 {
                   return false;
                 }
 
-                // Only elements present in the iterated node are checked, so extra elements on the
-                // other side are not detected.
+                // Extra elements on the other side are found by the loop below.
                 if (element.GetElementDiffTo(newNode[element.Name]) != null)
                 {
                   return false;
                 }
               }
 
+            }
+
+            IConsistentNode otherNode = GetNode(item.Properties);
+            if (otherNode != null)
+            {
+              foreach (IConsistentElement element in otherNode)
+              {
+                if (MustNodeBeChecked(element) && !oldNode.Contains(element.Name))
+                {
+                  return false;
+                }
+              }
             }
           }
         }

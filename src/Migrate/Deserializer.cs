@@ -21,13 +21,14 @@ namespace torneTec.HostCoreServer.HWSystem.Migrate
         public ITopology Deserialize(Stream stream)
         {
             // The migrate component reads from a file, so the stream is first copied to a temp
-            // file.
+            // file, which is deleted after the import.
             string tmpfile = System.IO.Path.GetTempFileName();
             using (var copyStreamer = File.Open(tmpfile, FileMode.OpenOrCreate))
             {
                 CopyStream(stream, copyStreamer);
             }
             var topology = this.Deserialize(tmpfile);
+            File.Delete(tmpfile);
             return topology;
         }
 

@@ -401,7 +401,7 @@ namespace torneTec.HostCoreServer.HWSystem.Configuration.Interfaces
 namespace torneTec.HostCoreServer.HWSystem.Configuration.Interfaces.ComAccess
 {
     /// <summary>Ordered from most to least compatible: a larger value is a worse rating.</summary>
-    public enum HWTCompatibility { Compatible, DataMismatch, Compatible_Except_BasicHwData_or_HwOptions, Incompatible }
+    public enum HWTCompatibility { Compatible, Compatible_Except_BasicHwData_or_HwOptions, DataMismatch, Incompatible }
 
     public interface IApplicationCompare { }
 

@@ -701,7 +701,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public bool CanConfigure(object selectedItem)
     {
-      return this.DecoratedObject.CanConfigure(this.DecoratedObject);
+      return this.DecoratedObject.CanConfigure(selectedItem);
     }
 
     public bool IsBlockCreatable()
