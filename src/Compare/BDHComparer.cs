@@ -110,7 +110,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
 		{
 			set
 			{
-				GetTypeFormFile(value);
+				GetTypeFromFile(value);
 			}
 		}
 
@@ -139,16 +139,16 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
 			switch (hardwareType)
 			{
 				case "RapidPro":
-					result = applicationType == ApplicationPssc ? true : false;
+					result = applicationType == ApplicationPssc;
 					break;
 				case "SmartHil":
-					result = applicationType == ApplicationHil ? true : false;
+					result = applicationType == ApplicationHil;
 					break;
 			}
 			return result;
 		}
 
-		private void GetTypeFormFile(string file)
+		private void GetTypeFromFile(string file)
 		{
 			// When no Topology deserializer can be loaded or the file gives no ITopology, the
 			// hardware type stays unset and CanCompare returns false.

@@ -100,8 +100,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     {
       bool returnValue = true;
       IElementDiff<IConsistentElement> module;
-      string versionName = "Version";
-      if (!CheckDifference(oldBlock.Properties, hwModule.Properties, versionName, out module))
+      if (!CheckDifference(oldBlock.Properties, hwModule.Properties, "Version", out module))
         returnValue = false;
       if (!CheckDifference(oldBlock.Properties, hwModule.Properties, "Info", out module))
         returnValue = false;
@@ -121,8 +120,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     internal static HWTCompatibility GetHighestIncompatibility(HWTCompatibility returnValue,
       HWTCompatibility result)
     {
-      returnValue = returnValue > result ? returnValue : result;
-      return returnValue;
+      return returnValue > result ? returnValue : result;
     }
 
     /// <summary>
@@ -229,7 +227,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     /// not DataMismatch. The missing context is opened at most once per block, shared with the
     /// basic-information check.
     /// </summary>
-    private bool CheckMountingParamters(BlockWrapper oldBlock, IHardwareObject hwModule, bool matchContextOpenend)
+    private bool CheckMountingParameters(BlockWrapper oldBlock, IHardwareObject hwModule, bool matchContextOpened)
     {
       IElementDiff<IConsistentElement> elementDiff;
       if (!CheckDifference(oldBlock.TreeItem.Properties, GetNode(hwModule.Properties), "Mounting Parameters",
@@ -243,22 +241,22 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
       // sides have mounting parameters.
       if (elementDiff != null && elementDiff.Count != 0)
       {
-        if (!matchContextOpenend && manager != null)
+        if (!matchContextOpened && manager != null)
         {
-          matchContextOpenend = true;
+          matchContextOpened = true;
           manager.OpenMissing(oldBlock);
         }
 
-        TranslateComparsionElements(oldBlock, hwModule);
+        TranslateComparisonElements(oldBlock, hwModule);
         RecurseDiff(elementDiff, manager);
       }
-      return matchContextOpenend;
+      return matchContextOpened;
     }
 
-    private static void CloseContext(IComparisonManager manager, IBlock oldBlock, bool matchContextOpenend)
+    private static void CloseContext(IComparisonManager manager, IBlock oldBlock, bool matchContextOpened)
     {
       // Non-short-circuit & evaluates both operands; both must be true to close.
-      if (manager != null & matchContextOpenend)
+      if (manager != null & matchContextOpened)
       {
         manager.CloseMissing(oldBlock);
       }
@@ -271,9 +269,8 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     private static bool CompareBasicInformations(IBlock oldBlock, IHardwareObject hwModule)
     {
       IElementDiff<IConsistentElement> module;
-      string versionName = "Version";
       if (!CheckDifference(oldBlock.TreeItem.Properties,
-        GetNode(hwModule.Properties), versionName, out module))
+        GetNode(hwModule.Properties), "Version", out module))
         return false;
       if (!CheckDifference(oldBlock.TreeItem.Properties,
         GetNode(hwModule.Properties), "Info", out module))
@@ -300,11 +297,11 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
         else
         {
           CheckIfConfigurationGetsInvalid(oldBlock, hwModule);
-          bool matchContextOpenend = CheckBasicInformations(oldBlock, hwModule);
-          matchContextOpenend = CheckMountingParamters(oldBlock, hwModule, matchContextOpenend);
+          bool matchContextOpened = CheckBasicInformations(oldBlock, hwModule);
+          matchContextOpened = CheckMountingParameters(oldBlock, hwModule, matchContextOpened);
           // Opening and closing of the missing context must pair per block; the flag carries
           // whether an open happened in either check.
-          CloseContext(manager, oldBlock, matchContextOpenend);
+          CloseContext(manager, oldBlock, matchContextOpened);
         }
       }
     }
@@ -337,8 +334,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
           oldValueBuilder.Append(item.ToString());
         }
       }
-      string oldValue = oldValueBuilder.ToString();
-      return oldValue;
+      return oldValueBuilder.ToString();
     }
 
     /// <summary>
@@ -489,7 +485,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
     {
     }
 
-    private void TranslateComparsionElements(BlockWrapper oldBlock, IHardwareObject hwModule)
+    private void TranslateComparisonElements(BlockWrapper oldBlock, IHardwareObject hwModule)
     {
     }
 

@@ -75,24 +75,22 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
         IHardwareObject item;
         if (oldElementDictionary.TryGetValue(keyValuePair.Key, out item))
         {
-          // Despite the name, oldNode comes from the new topology and newNode from the old one;
-          // the roles are swapped relative to the names.
-          IConsistentNode oldNode = GetNode(keyValuePair.Value.Properties);
-          if (oldNode != null)
+          IConsistentNode newNode = GetNode(keyValuePair.Value.Properties);
+          if (newNode != null)
           {
-            foreach (IConsistentElement element in oldNode)
+            foreach (IConsistentElement element in newNode)
             {
               if (MustNodeBeChecked(element))
               {
                 // A matching module whose properties are not a data model node differs.
-                IConsistentNode newNode = GetNode(item.Properties);
-                if (newNode == null || !newNode.Contains(element.Name))
+                IConsistentNode oldNode = GetNode(item.Properties);
+                if (oldNode == null || !oldNode.Contains(element.Name))
                 {
                   return false;
                 }
 
                 // Extra elements on the other side are found by the loop below.
-                if (element.GetElementDiffTo(newNode[element.Name]) != null)
+                if (element.GetElementDiffTo(oldNode[element.Name]) != null)
                 {
                   return false;
                 }
@@ -105,7 +103,7 @@ namespace torneTec.HostCoreServer.HWSystem.Compare
             {
               foreach (IConsistentElement element in otherNode)
               {
-                if (MustNodeBeChecked(element) && !oldNode.Contains(element.Name))
+                if (MustNodeBeChecked(element) && !newNode.Contains(element.Name))
                 {
                   return false;
                 }
