@@ -52,7 +52,7 @@ namespace torneTec.HostCoreServer.HWSystem
         public PortType Type
         {
             // Port type comes from the stored position, not from the frame signal.
-            get { return position.PortType; ; }
+            get { return position.PortType; }
         }
     }
 }

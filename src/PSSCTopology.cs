@@ -14,13 +14,13 @@ using torneTec.HostCoreServer.HWSystem.Log;
 using torneTec.HostCoreServer.HWSystem.Plugin;
 using torneTec.HostCoreServer.HWSystem.RapidProPlugin;
 using torneTec.HostCoreServer.SystemConfiguration;
-using LegacyTopology = torneTec.HostCoreServer.HWSystem.Frame.ITopology;
+using FrameTopology = torneTec.HostCoreServer.HWSystem.Frame.ITopology;
 
 
 namespace torneTec.HostCoreServer.HWSystem
 {
     /// <summary>
-    /// Builds and indexes the wrapper tree for one legacy topology, keyed by module position.
+    /// Builds and indexes the wrapper tree for one framework topology, keyed by module position.
     /// </summary>
     [Serializable, ComVisible(true)]
     public class PSSCTopology : PSSCHardwareObject, ITopology, IComTopology, ITreeItemCompare, IHardwareTopology, Frame.ITopologyGetter
@@ -31,18 +31,18 @@ namespace torneTec.HostCoreServer.HWSystem
         private readonly Dictionary<Frame.ModulePosition, PSSCHardwareObject> hardwareObjects = new Dictionary<Frame.ModulePosition, PSSCHardwareObject>();
         private readonly List<IConnector> connectors = new List<IConnector>();
         private readonly List<PSSCComputationNode> computationNodes = new List<PSSCComputationNode>();
-        private readonly LegacyTopology topology;
+        private readonly FrameTopology topology;
         private ICommonDeviceHandle deviceHandle;
         private readonly IModulePositionCompare childFinder;
         private readonly HWSysSpec sysSpec;
         #endregion
         #region constructor
 
-        public PSSCTopology(LegacyTopology topology, HWSysSpec sysSpec)
+        public PSSCTopology(FrameTopology topology, HWSysSpec sysSpec)
             : this(topology, sysSpec, null)
         {}
 
-        public PSSCTopology(LegacyTopology topology, HWSysSpec sysSpec, ICommonDeviceHandle deviceHandle)
+        public PSSCTopology(FrameTopology topology, HWSysSpec sysSpec, ICommonDeviceHandle deviceHandle)
             : base(topology)
         {
 
@@ -134,7 +134,7 @@ namespace torneTec.HostCoreServer.HWSystem
         public IDeviceHandle CommunicationHandle
         {
             get { return null; }
-            set { return; }
+            set { }
         }
 
         public bool FirmwareExpired
@@ -145,9 +145,9 @@ namespace torneTec.HostCoreServer.HWSystem
         #endregion
         #region methods
 
-        public bool Compare(ITreeItem TreeItem)
+        public bool Compare(ITreeItem treeItem)
         {
-            return this.topology.Equals((TreeItem as Frame.ITopologyGetter)?.HWTopology);
+            return this.topology.Equals((treeItem as Frame.ITopologyGetter)?.HWTopology);
         }
 
         public void InitializeStructure()
@@ -170,9 +170,7 @@ namespace torneTec.HostCoreServer.HWSystem
 			get
 			{
 				// Returns a copy, so callers cannot alter the node list.
-				IComputationNode[] x = this.computationNodes.ToArray();
-
-				return x;
+				return this.computationNodes.ToArray();
 			}
         }
 
@@ -279,10 +277,10 @@ namespace torneTec.HostCoreServer.HWSystem
         {
             ProcessorState state = ProcessorState.none;
             // Without RapidPro hardware access the state stays none.
-            IRapidProHardwareAccess par = topology.HardwareAccess as IRapidProHardwareAccess;
-            if (par != null)
+            IRapidProHardwareAccess hardwareAccess = topology.HardwareAccess as IRapidProHardwareAccess;
+            if (hardwareAccess != null)
             {
-                state = par.ReadProcessorMode();
+                state = hardwareAccess.ReadProcessorMode();
             }
 
             return state;
@@ -330,7 +328,7 @@ namespace torneTec.HostCoreServer.HWSystem
             }
         }
 
-        public LegacyTopology HWTopology
+        public FrameTopology HWTopology
         {
             get { return topology; }
         }

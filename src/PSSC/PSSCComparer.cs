@@ -122,8 +122,8 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC
     /// </summary>
     private static bool IsSingleUnit(ModulePosition module)
     {
-      RapidProPosition module1 = module as RapidProPosition;
-      return module1 != null && module1.IsSingleUnit;
+      RapidProPosition rapidProPosition = module as RapidProPosition;
+      return rapidProPosition != null && rapidProPosition.IsSingleUnit;
     }
 
     private static bool IsCuUnit(ModulePosition parent, ModulePosition module, bool singleUnit)
@@ -157,27 +157,27 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC
     /// Returns 0 for a module of no known kind. MC is checked last, but each kind sets at most one
     /// value, so the order does not change the result.
     /// </summary>
-    private static uint GetDsNumber(ModulePosition childType)
+    private static uint GetDsNumber(ModulePosition child)
     {
-      bool isSingle = IsSingleUnit(childType);
+      bool isSingle = IsSingleUnit(child);
 
       uint dsNumber = 0;
-      if (childType.ModuleType == "PS")
+      if (child.ModuleType == "PS")
       {
         dsNumber = 1651;
       }
 
-      if (NeedsCuUnit(childType, isSingle))
+      if (NeedsCuUnit(child, isSingle))
       {
         dsNumber = 1601;
       }
 
-      if (NeedsScUnit(childType, isSingle))
+      if (NeedsScUnit(child, isSingle))
       {
         dsNumber = 1621;
       }
 
-      if (childType.ModuleType == "MC")
+      if (child.ModuleType == "MC")
       {
         dsNumber = 1601;
       }
