@@ -350,10 +350,10 @@ namespace torneTec.HostCoreServer.HWSystem
 
             // In the Manager there is no topology. It will wrapped within a Topology object.
             // For Interface compatibility reasons (GetRoutedHWSignal/GetRoutedCNSignal/AllChannels) we have to wrap this topology!
-            Topology newTopology2 = value as Topology;
-            if (newTopology2 != null)
+            Topology topologyWrapper = value as Topology;
+            if (topologyWrapper != null)
             {
-                this.SetInternalTopology(newTopology2.RealTopology);
+                this.SetInternalTopology(topologyWrapper.RealTopology);
                 return;
             }
 
@@ -907,10 +907,10 @@ namespace torneTec.HostCoreServer.HWSystem
                     var item = systemSpecification.GetTreeItem(myBlock.ModulePosition) as StructureItem;
                     if (item != null)
                     {
-                        var myDecoratoredBlock = GetDecorator(item) as ISubBlock;
-                        if (myDecoratoredBlock != null)
+                        var decoratedBlock = GetDecorator(item) as ISubBlock;
+                        if (decoratedBlock != null)
                         {
-                            var blockEvent = new LegacyBlockChangedEventArgs(myDecoratoredBlock, e.BlockModifications);
+                            var blockEvent = new LegacyBlockChangedEventArgs(decoratedBlock, e.BlockModifications);
                             ConfigurationChanged(this, blockEvent);
                         }
                     }
@@ -952,7 +952,7 @@ namespace torneTec.HostCoreServer.HWSystem
                     trees.Add(tree, args.GetModificationType(tree));
                 }
 
-                this.TopologyChanged(this, new LegacyTreesChangedEventArgs((ISystemConfigurationComponent)this, trees));
+                this.TopologyChanged(this, new LegacyTreesChangedEventArgs(this, trees));
             }
         }
 

@@ -69,9 +69,9 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC
         private static bool IsBlockSelected(BlockWrapper block)
         {
             bool selected = false;
-            foreach (IChannel ia in block.SubBlocks)
+            foreach (IChannel channel in block.SubBlocks)
             {
-                selected = selected || ia.IsUsed;
+                selected = selected || channel.IsUsed;
             }
             return selected;
         }

@@ -517,7 +517,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public override string ToString()
     {
-      return string.Format("DsNumber {0}, Channel {1}", parent.ModulePosition.DSNumber, ((IModuleChannel)this).ChannelNo);
+      return string.Format("DsNumber {0}, Channel {1}", parent.ModulePosition.DSNumber, ChannelNo);
     }
 
     #endregion
@@ -535,7 +535,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
     
     private readonly HWSysSpec hwSystem;
 
-    private torneTec.HostCoreServer.HWSystem.Configuration.StructureItem s;
+    private torneTec.HostCoreServer.HWSystem.Configuration.StructureItem decoratedObject;
     private int genericFlags;
     #endregion
     #endregion
@@ -555,7 +555,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public torneTec.HostCoreServer.HWSystem.Configuration.StructureItem DecoratedObject
     {
-      get { return s; }
+      get { return decoratedObject; }
     }
 
 
@@ -566,12 +566,12 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     internal virtual void Update( torneTec.HostCoreServer.HWSystem.Configuration.StructureItem structureItem )
     {
-      s = structureItem;
+      decoratedObject = structureItem;
     }
 
-    protected void SetGenericFlags( int genreicFlags )
+    protected void SetGenericFlags( int genericFlags )
     {
-      this.genericFlags = genreicFlags;
+      this.genericFlags = genericFlags;
     }
     #endregion
 
@@ -580,7 +580,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public ComponentType Component
     {
-      get { return s.Component; }
+      get { return decoratedObject.Component; }
     }
 
     public IBlock ConfigurableBlock
@@ -589,40 +589,40 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
       {
         // Only the first existing block is treated as the configurable one; null when there are
         // none.
-        return s.ExistingBlocks.Count > 0 ? (IBlock)s.ExistingBlocks[0] : null;
+        return decoratedObject.ExistingBlocks.Count > 0 ? (IBlock)decoratedObject.ExistingBlocks[0] : null;
       }
     }
 
     public IDictionary<string, IConsistentElement> Contexts
     {
-      get { return s.Contexts; }
+      get { return decoratedObject.Contexts; }
     }
 
     public virtual System.Collections.IList ExistingBlocks
     {
-      get { return s.ExistingBlocks; }
+      get { return decoratedObject.ExistingBlocks; }
     }
 
     public string DisplayContext
     {
-      get { return s.DisplayContext; }
+      get { return decoratedObject.DisplayContext; }
     }
 
     public string InternalName
     {
-      get { return s.InternalName; }
+      get { return decoratedObject.InternalName; }
     }
 
     public bool IsConfigurable
     {
-      get { return s.IsConfigurable; }
+      get { return decoratedObject.IsConfigurable; }
     }
 
     public IEnumerable<LayoutStruct> Layouts
     {
       get
       {
-        return s.Layouts;
+        return decoratedObject.Layouts;
       }
     }
 
@@ -630,22 +630,22 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public string Name
     {
-      get { return s.Name; }
+      get { return decoratedObject.Name; }
     }
 
     public ITreeItem Parent
     {
-      get { return s.Parent as ITreeItem; }
+      get { return decoratedObject.Parent as ITreeItem; }
     }
 
     public string PreSelectionId
     {
-      get { return s.PreSelectionId; }
+      get { return decoratedObject.PreSelectionId; }
     }
 
     public IConsistentNode Properties
     {
-      get { return s.Properties; }
+      get { return decoratedObject.Properties; }
     }
 
     /// <summary>
@@ -674,10 +674,10 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
     {
       get
       {
-        StructureItemDecorator[] items = new StructureItemDecorator[s.SubItems.Count];
-        for (int i = 0; i < s.SubItems.Count; i++)
+        StructureItemDecorator[] items = new StructureItemDecorator[decoratedObject.SubItems.Count];
+        for (int i = 0; i < decoratedObject.SubItems.Count; i++)
         {
-          torneTec.HostCoreServer.HWSystem.Configuration.StructureItem item = (torneTec.HostCoreServer.HWSystem.Configuration.StructureItem)s.SubItems[i];
+          torneTec.HostCoreServer.HWSystem.Configuration.StructureItem item = (torneTec.HostCoreServer.HWSystem.Configuration.StructureItem)decoratedObject.SubItems[i];
           StructureItemDecorator decorator = hwSystem.GetDecorator(item);
           items[i] = decorator;
         }
@@ -696,7 +696,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public string TreeItemType
     {
-      get { return s.TreeItemType; }
+      get { return decoratedObject.TreeItemType; }
     }
 
     public bool CanConfigure(object selectedItem)
@@ -706,22 +706,22 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
     public bool IsBlockCreatable()
     {
-      return s.IsBlockCreatable();
+      return decoratedObject.IsBlockCreatable();
     }
 
     public virtual void OnConfigurationStatusChanged(ConfigurationStatus status)
     {
-      s.OnConfigurationStatusChanged(status);
+      decoratedObject.OnConfigurationStatusChanged(status);
     }
 
     public void OnPropertyHide(IWorkingValue workingValue)
     {
-      s.OnPropertyHide(workingValue);
+      decoratedObject.OnPropertyHide(workingValue);
     }
 
     public void OnPropertyShow(IWorkingValue workingValue)
     {
-      s.OnPropertyShow(workingValue);
+      decoratedObject.OnPropertyShow(workingValue);
     }
 
     public bool TryGetPreSelectionId(object selectedItem, out string preSelectionId)
@@ -738,12 +738,12 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
     /// </summary>
     public ModulePosition ModulePosition
     {
-      get { return ModulePositionWrapper.Convert(s.ModulePosition); }
+      get { return ModulePositionWrapper.Convert(decoratedObject.ModulePosition); }
     }
 
     HostCoreServer.HWSystem.Frame.ModulePosition HostCoreServer.HWSystem.Frame.IModuleId.ModulePosition
     {
-      get { return s.ModulePosition; }
+      get { return decoratedObject.ModulePosition; }
     }
     #endregion
 

@@ -28,7 +28,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
         /// Copies the "GenericFlags" inventory value of the hardware module at this position, if
         /// one exists, so the plug-in installed check can use it.
         /// </summary>
-        private void DoGenericFlags(HWSysSpec hwSystem)
+        private void ReadGenericFlags(HWSysSpec hwSystem)
         {
            if(hwSystem != null && hwSystem.InternalTopology != null)
             {
@@ -38,7 +38,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
                 if(scHWModule != null)
                 {
                     object flags = ((IInventoryInfo)scHWModule.WrappedObject).GetInventoryData("GenericFlags");
-                    if (!(flags == null))
+                    if (flags != null)
                     {
                         SetGenericFlags((int)flags);
                     }
@@ -55,7 +55,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
             // A non-null channel array marks a decorator that has already been built; later
             // updates reuse the existing channel decorators instead of replacing them.
             bool isInitialized = channels != null;
-            DoGenericFlags(HwSystem);
+            ReadGenericFlags(HwSystem);
             HwSystem.SystemSpecification.GetConfigElement(structureItem.ModulePosition);
 
             if (!isInitialized)
@@ -163,7 +163,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
 
             IConnectorPort[] connectorPorts = new IConnectorPort[ports.Count];
             int count = 0;
-            foreach (ModulePortWrapper modulePort in (ICollection)ports)
+            foreach (ModulePortWrapper modulePort in ports)
             {
                 connectorPorts[count] = new ConnectorPortDecorator(modulePort, parent);
                 count++;
@@ -183,7 +183,7 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.HWConfig
         {
             IModulePort[] modulePorts = new IModulePort[innerPorts.Count];
             int count = 0;
-            foreach (ModulePortWrapper modulePort in (ICollection)innerPorts)
+            foreach (ModulePortWrapper modulePort in innerPorts)
             {
                 modulePorts[count] = new ModulePortDecorator(modulePort, parent);
                 count++;
