@@ -19,15 +19,14 @@ namespace torneTec.HostCoreServer.HWSystem.PSSC.Plugin
       return new PLUGIN_ATTRIBUTE(plugin.Name, "RapidPro") {Version = plugin.Version, PluginType = plugin.PluginType};
     }
 
-    internal static SYSTEM_PLUGIN_ATTRIBUTE Convert(PLUGIN_ATTRIBUTE systemAttribute)
+    internal static SYSTEM_PLUGIN_ATTRIBUTE Convert(PLUGIN_ATTRIBUTE frameAttribute)
     {
       // The empty string and zero only fill the constructor; name and version are copied over, and
       // other fields are not carried back.
-      var ret = new HWSYSTEM_PLUGIN_ATTRIBUTE(systemAttribute.PluginType, "", 0) {
-                                                                                   Name = systemAttribute.Name,
-                                                                                   Version = systemAttribute.Version
+      return new HWSYSTEM_PLUGIN_ATTRIBUTE(frameAttribute.PluginType, "", 0) {
+                                                                                   Name = frameAttribute.Name,
+                                                                                   Version = frameAttribute.Version
                                                                                  };
-      return ret;
     }
   }
 

@@ -116,10 +116,10 @@ namespace torneTec.HostCoreServer.Translation
 
                     break;
                 case TranslatableProperty.Icon:
-                    keys.Add(string.Format("Irrelevant"), "FunctionBlockIcon");
+                    keys.Add("Irrelevant", "FunctionBlockIcon");
                     break;
                 case TranslatableProperty.WindowsMessage:
-                    keys.Add(string.Format("Irrelevant"), "Entity_FuncLibPlugin");
+                    keys.Add("Irrelevant", "Entity_FuncLibPlugin");
                     break;
                 default:
                     throw new NotSupportedException("Property '" + property + "' in entity '" + entity + "' is not supported by this TranslatorPlugin");

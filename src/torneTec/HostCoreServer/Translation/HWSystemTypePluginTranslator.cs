@@ -82,17 +82,17 @@ namespace torneTec.HostCoreServer.Translation
                 case TranslatableProperty.Name:
                     // Keys are built from the plugin Key, for example a Key "Foo" gives "Foo_Name"
                     // and "Foo_Description".
-                    keys.Add(string.Format("Irrelevant"), plugin.Key + "_Name");
+                    keys.Add("Irrelevant", plugin.Key + "_Name");
                     break;
                 case TranslatableProperty.Description:
-                    keys.Add(string.Format("Irrelevant"), plugin.Key + "_Description");
+                    keys.Add("Irrelevant", plugin.Key + "_Description");
                     break;
                 case TranslatableProperty.Icon:
                     // Icon and message keys are fixed and the same for every plugin type.
-                    keys.Add(string.Format("Irrelevant"), "FunctionBlockIcon");
+                    keys.Add("Irrelevant", "FunctionBlockIcon");
                     break;
                 case TranslatableProperty.WindowsMessage:
-                    keys.Add(string.Format("Irrelevant"), "Entity_HWSystemPluginType");
+                    keys.Add("Irrelevant", "Entity_HWSystemPluginType");
                     break;
                 default:
                     // Unlike the provider translator, an unsupported property throws instead of

@@ -74,28 +74,25 @@ namespace torneTec.HostCoreServer.Translation
                 throw new NotSupportedException("Entity '" + entity + "' is not supported by this TranslatorPlugin");
             }
             Dictionary<object, string> keys = new Dictionary<object, string>();
-            string key = string.Empty;
             // An unlisted property falls through the switch with no case, so an empty dictionary
             // is returned instead of an exception.
             switch (property)
             {
                 case TranslatableProperty.Name:
-                    key = "Entity_HWSystemPluginProv";
                     // The dictionary key is a fixed "Irrelevant" placeholder; only the value, the
                     // resource key, carries meaning here.
-                    keys.Add(string.Format("Irrelevant"), key);
+                    keys.Add("Irrelevant", "Entity_HWSystemPluginProv");
                     break;
                 case TranslatableProperty.Description:
-                    key = "HWSystem_description";
-                    keys.Add(string.Format("Irrelevant"), key);
+                    keys.Add("Irrelevant", "HWSystem_description");
                     break;
                 case TranslatableProperty.Icon:
                     // The icon key is fixed and does not depend on the entity.
-                    keys.Add(string.Format("Irrelevant"), "HWSystemPluginTypeFolderIcon");
+                    keys.Add("Irrelevant", "HWSystemPluginTypeFolderIcon");
                     break;
                 case TranslatableProperty.WindowsMessage:
                     // The message key is the same resource key as the Name property.
-                    keys.Add(string.Format("Irrelevant"), "Entity_HWSystemPluginProv");
+                    keys.Add("Irrelevant", "Entity_HWSystemPluginProv");
                     break;
             }
 
