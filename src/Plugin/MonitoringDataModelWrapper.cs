@@ -68,12 +68,6 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
                     // Callers get the parent of the monitoring node, not the node itself.
                     mNode = mNode.Parent as IWorkingNode;
                 }
-                WorkingReadOnlyValue rValue = sender as WorkingReadOnlyValue;
-                if(rValue != null)
-                {
-                    IWorkingElement parent = ((WorkingElement)rValue).Parent;
-                }
-
             }
             else
             {

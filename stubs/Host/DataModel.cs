@@ -162,13 +162,6 @@ namespace torneTec.HostCoreServer
     public interface IWorkingNode : IWorkingElement { }
 
     public interface IWorkingValue { }
-
-    public class WorkingElement
-    {
-        public IWorkingElement Parent { get; set; }
-    }
-
-    public class WorkingReadOnlyValue : WorkingElement { }
 }
 
 namespace torneTec.HostCoreServer.HWSystem.DataStorage
